@@ -11,7 +11,7 @@ namespace ZKInBioConnector
 {
     public class ZKInBioConnector : DeviceConnections.DeviceConnection
     {
-        [DllImport("C:\\WINDOWS\\system32\\plcommpro.dll")]
+        [DllImport("plcommpro.dll")]
         public static extern IntPtr Connect(string Parameters);
 
         [DllImport("plcommpro.dll")]
