@@ -563,7 +563,7 @@ namespace ZKInBioConnector
                 ret = ret + DeleteDeviceData(h, "firstcard", "", "");
                 System.Threading.Thread.Sleep(100);
 
-                ret = ret + DeleteDeviceData(h, "multicard", "", "");
+                ret = ret + DeleteDeviceData(h, "multimcard", "", "");
                 System.Threading.Thread.Sleep(100);
 
                 ret = ret + DeleteDeviceData(h, "inoutfun", "", "");
