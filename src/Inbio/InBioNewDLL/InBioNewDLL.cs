@@ -966,7 +966,7 @@ namespace ZKInBioConnector
                         privilege = Convert.ToInt32(array2[6]);
                         password = array2[2];
                         hasAccess = true;
-                        cardnumber = array2[0];
+                        cardnumber = array2[0].Trim();
 
                         if (!_isC3)
                         {
@@ -1107,7 +1107,7 @@ namespace ZKInBioConnector
                                 privilege = Convert.ToInt32(array4[6]);
                                 password = array4[2];
                                 hasAccess = true;
-                                cardNumber = array4[0];
+                                cardNumber = array4[0].Trim();
 
                                 //check 2 cards
                                 if (NeedSentTwoCards && NumberToAddTwoCards > 0)
@@ -1252,7 +1252,7 @@ namespace ZKInBioConnector
                         privilege = Convert.ToInt32(array2[6]);
                         password = array2[2];
                         hasAccess = true;
-                        cardNumber = array2[0];
+                        cardNumber = array2[0].Trim();
 
                         //check 2 cards
                         if (NeedSentTwoCards && NumberToAddTwoCards > 0)
@@ -1517,7 +1517,7 @@ namespace ZKInBioConnector
 
                         int pin = Convert.ToInt32(array2[1]);
                         int verified = Convert.ToInt32(array2[2]);
-                        string cardNo = array2[3];
+                        string cardNo = array2[0].Trim();
                         int eventType = Convert.ToInt32(array2[4]);
                         int inOutState = Convert.ToInt32(array2[5]);
                         int yy = -1;
