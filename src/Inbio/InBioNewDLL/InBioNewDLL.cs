@@ -614,6 +614,7 @@ namespace ZKInBioConnector
 
                 int tentativa = 0;
                 int ret = 0;
+                bool deleted = true;
 
                 if (!_isC3)
                 {
@@ -638,6 +639,7 @@ namespace ZKInBioConnector
                         ret = DeleteDeviceData(h, tableName, devdatfilter, options);
                     }
 
+                    deleted = deleted && ret >= 0;
                     System.Threading.Thread.Sleep(100);
                 }
 
@@ -666,6 +668,7 @@ namespace ZKInBioConnector
                     ret = DeleteDeviceData(h, tableName, devdatfilter, options);
                 }
 
+                deleted = deleted && ret >= 0;
                 System.Threading.Thread.Sleep(100);
 
                 tentativa = 0;
@@ -693,6 +696,7 @@ namespace ZKInBioConnector
                     ret = DeleteDeviceData(h, tableName, devdatfilter, options);
                 }
 
+                deleted = deleted && ret >= 0;
                 System.Threading.Thread.Sleep(100);
 
                 tentativa = 0;
@@ -730,6 +734,7 @@ namespace ZKInBioConnector
                                 ret = DeleteDeviceData(h, tableName, devdatfilter, options);
                             }
 
+                            deleted = deleted && ret >= 0;
                             System.Threading.Thread.Sleep(100);
 
                             tentativa = 0;
@@ -757,6 +762,7 @@ namespace ZKInBioConnector
                                 ret = DeleteDeviceData(h, tableName, devdatfilter, options);
                             }
 
+                            deleted = deleted && ret >= 0;
                             System.Threading.Thread.Sleep(100);
 
                             tentativa = 0;
@@ -769,7 +775,7 @@ namespace ZKInBioConnector
 
                 StartRealTimeReads();
 
-                if (tentativa == 0)
+                if (deleted)
                 {
                     return true;
                 }
@@ -2659,11 +2665,11 @@ namespace ZKInBioConnector
 
                     Byte[] buffer = new Byte[BUFFERSIZE];
 
-                    GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, data, filter, options);
+                    int ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, data, filter, options);
 
                     strResult = System.Text.Encoding.Default.GetString(buffer);
 
-                    ok = true;
+                    ok = ret >= 0;
                 }
                 else if (type == 1)
                 {
@@ -2780,6 +2786,10 @@ namespace ZKInBioConnector
                 ret = SetDeviceData(h, "user", dataToSend, "");
             
                 LogMessage("result of send user: " + ret);
+                if (ret < 0)
+                {
+                    return false;
+                }
             }
 
             listUser.Clear();
@@ -2798,6 +2808,10 @@ namespace ZKInBioConnector
 
                 ret = SetDeviceData(h, "userauthorize", dataToSend, "");
                 LogMessage("result of send userauthorize: " + ret);
+                if (ret < 0)
+                {
+                    return false;
+                }
             }
 
             listUserAuthorize.Clear();
@@ -2816,6 +2830,10 @@ namespace ZKInBioConnector
 
                 ret = SetDeviceData(h, "holiday", dataToSend, "");
                 LogMessage("result of send holiday: " + ret);
+                if (ret < 0)
+                {
+                    return false;
+                }
             }
 
             listHoliday.Clear();
@@ -2834,6 +2852,10 @@ namespace ZKInBioConnector
 
                 ret = SetDeviceData(h, "timezone", dataToSend, "");
                 LogMessage("result of send timezone: " + ret);
+                if (ret < 0)
+                {
+                    return false;
+                }
             }
 
             listTimezone.Clear();
@@ -2854,6 +2876,10 @@ namespace ZKInBioConnector
 
                     ret = SetDeviceData(h, "templatev10", dataToSend, "");
                     LogMessage("result of send templatev10: " + ret);
+                    if (ret < 0)
+                    {
+                        return false;
+                    }
                 }
             }
             listTemplatev10.Clear();
