@@ -160,7 +160,6 @@ namespace ZKInBioConnector
         public override bool ConnectEthernet()
         {
             bool ret = false;
-            int idwErrorCode = -1000000;
 
             try
             {
@@ -217,11 +216,9 @@ namespace ZKInBioConnector
             try
             {
                 Int32 ret = 0;
-                int i = 0;
                 Int32 BUFFERSIZE = 256;
 
                 Int32 numberStr = 0;
-                Int32 verified = 0;
                 Int32 doorId = 0;
                 Int32 eventType = 0;
                 Int32 inOutState = 0;
@@ -283,7 +280,6 @@ namespace ZKInBioConnector
                                 }
                             }
                         }
-                        i++;
                     }
                     catch (Exception)
                     {
@@ -300,7 +296,6 @@ namespace ZKInBioConnector
         public override bool CheckConnection()
         {
             bool ret = false;
-            Int32 ret2 = 0;
             Int32 BUFFERSIZE = 256;
 
             Byte[] buffer = new Byte[BUFFERSIZE];
@@ -322,7 +317,6 @@ namespace ZKInBioConnector
         public bool CheckConnect()
         {
             bool ret = true;
-            Int32 ret2 = 0;
             Int32 BUFFERSIZE = 256;
 
             Byte[] buffer = new Byte[BUFFERSIZE];
@@ -947,9 +941,6 @@ namespace ZKInBioConnector
 
                     DataTable table = AccessUtils.AccessUtils.GenerateFingerTable();
 
-                    string verifyTimeStr = string.Empty;
-                    int finger = -1;
-
                     string verifyTimeStr2 = System.Text.Encoding.Default.GetString(buffer);
 
                     String[] array = verifyTimeStr2.Split('\r');
@@ -1282,8 +1273,6 @@ namespace ZKInBioConnector
 
                             if (getFingerPrints)
                             {
-                                int dwFingerIndex = -1;
-
                                 if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
                                 {
                                     System.Threading.Thread.Sleep(100);
@@ -1633,11 +1622,7 @@ namespace ZKInBioConnector
                         continue;
                     }
 
-                    string slog = "";
-                    string temp1 = array4[5].ToString();
-                    string temp2 = "";
-
-                    retorno.Rows.Add(slog, temp1, temp2);
+                    retorno.Rows.Add("", array4[5], "");
 
                 }
 
@@ -2084,7 +2069,6 @@ namespace ZKInBioConnector
         private bool ConnectEthernetWithoutRelease()
         {
             bool ret = false;
-            int idwErrorCode = -1000000;
 
             try
             {
