@@ -218,11 +218,11 @@ namespace ZKInBioConnector
                 Int32 ret = 0;
                 Int32 BUFFERSIZE = 256;
 
-                Int32 numberStr = 0;
+                Int32 enrollNumber = 0;
                 Int32 doorId = 0;
                 Int32 eventType = 0;
                 Int32 inOutState = 0;
-                string verifyTimeStr = "";
+                string rtLogData = "";
                 string[] arrayGlobal = null;
                 string[] arrayLine = null;
 
@@ -251,9 +251,9 @@ namespace ZKInBioConnector
 
                         if (ret >= 0)
                         {
-                            verifyTimeStr = System.Text.Encoding.Default.GetString(buffer);
+                            rtLogData = System.Text.Encoding.Default.GetString(buffer);
 
-                            arrayGlobal = verifyTimeStr.Split('\r');
+                            arrayGlobal = rtLogData.Split('\r');
 
                             foreach (string lineGlobal in arrayGlobal)
                             {
@@ -262,7 +262,7 @@ namespace ZKInBioConnector
                                 if (arrayLine.Length > 2 && arrayLine[1] != "0")
                                 {
                                     verifyTime = Convert.ToDateTime(arrayLine[0]);
-                                    numberStr = Convert.ToInt32(arrayLine[1]);
+                                    enrollNumber = Convert.ToInt32(arrayLine[1]);
                                     string verifyEmpFormat = arrayLine[3];
                                     doorId = Convert.ToInt32(arrayLine[4]);
                                     eventType = Convert.ToInt32(arrayLine[5]);
@@ -273,9 +273,9 @@ namespace ZKInBioConnector
                                         LogMessage("Trigger event in all inbios in zone");
                                         InbioEventTriggerReceived(this, new DeviceConnections.InbioEventTriggerEventArgs(_idDevice, _name));
                                     }
-                                    if (numberStr != 0 && doorId != 255)
+                                    if (enrollNumber != 0 && doorId != 255)
                                     {
-                                        UserVerify(this, new DeviceConnVerifyEventArgs(_idDevice, _name, _ip, numberStr, inOutState, verifyTime, eventType, "-1", verifyEmpFormat, -1, doorId));
+                                        UserVerify(this, new DeviceConnVerifyEventArgs(_idDevice, _name, _ip, enrollNumber, inOutState, verifyTime, eventType, "-1", verifyEmpFormat, -1, doorId));
                                     }
                                 }
                             }
@@ -931,19 +931,19 @@ namespace ZKInBioConnector
                 byte[] buffer = new byte[BUFFERSIZE];
 
                 string tableName = "user";
-                string devdatfilter = "CardNo\tPin\tPassword\tGroup\tStartTime\tEndTime\tSuperAuthorize";
-                string devdatfilter2 = "Pin="+dwEnrollNumber;
+                string fieldNames = "CardNo\tPin\tPassword\tGroup\tStartTime\tEndTime\tSuperAuthorize";
+                string devdatfilter = "Pin="+dwEnrollNumber;
                 string options = "";
 
-                if (GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
+                if (GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options) >= 0)
                 {
                     System.Threading.Thread.Sleep(100);
 
                     DataTable table = AccessUtils.AccessUtils.GenerateFingerTable();
 
-                    string verifyTimeStr2 = System.Text.Encoding.Default.GetString(buffer);
+                    string userData = System.Text.Encoding.Default.GetString(buffer);
 
-                    String[] array = verifyTimeStr2.Split('\r');
+                    String[] array = userData.Split('\r');
 
                     foreach (string line in array)// Line is record                        
                     {
@@ -970,16 +970,16 @@ namespace ZKInBioConnector
                             byte[] buffer2 = new byte[BUFFERSIZE];
 
                             tableName = "templatev10";
-                            devdatfilter = "Size\tUID\tPin\tFingerID\tValid\tTemplate\tResverd\tEndTag";
-                            devdatfilter2 = "Pin="+dwEnrollNumber;
+                            fieldNames = "Size\tUID\tPin\tFingerID\tValid\tTemplate\tResverd\tEndTag";
+                            devdatfilter = "Pin="+dwEnrollNumber;
                             options = "";
 
-                            if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
+                            if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options) >= 0)
                             {
                                 System.Threading.Thread.Sleep(100);
-                                string verifyTimeStr3 = System.Text.Encoding.Default.GetString(buffer2);
+                                string templateData = System.Text.Encoding.Default.GetString(buffer2);
 
-                                string[] array3 = verifyTimeStr3.Split('\r');
+                                string[] array3 = templateData.Split('\r');
 
                                 foreach (string line3 in array3)// Line is record
                                 {
@@ -1044,13 +1044,13 @@ namespace ZKInBioConnector
                 byte[] buffer2 = new byte[BUFFERSIZE];
 
                 string tableName = "userauthorize";
-                string devdatfilter = "Pin\tAuthorizeTimezoneId\tAuthorizeDoorId";
-                string devdatfilter2 = "AuthorizeDoorId=" + doorsInBio;
+                string fieldNames = "Pin\tAuthorizeTimezoneId\tAuthorizeDoorId";
+                string devdatfilter = "AuthorizeDoorId=" + doorsInBio;
                 string options = "";
 
-                LogMessage("devdatfilter: " + devdatfilter2);
+                LogMessage("devdatfilter: " + devdatfilter);
 
-                if (GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
+                if (GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options) >= 0)
                 {
                     System.Threading.Thread.Sleep(100);
 
@@ -1061,9 +1061,9 @@ namespace ZKInBioConnector
                     bool hasAccess = false;
                     string cardNumber = string.Empty;
 
-                    string verifyTimeStr = System.Text.Encoding.Default.GetString(buffer);
+                    string authorizeData = System.Text.Encoding.Default.GetString(buffer);
 
-                    String[] array = verifyTimeStr.Split('\r');
+                    String[] array = authorizeData.Split('\r');
 
                     foreach (string line in array)// Line is record
                     {
@@ -1075,16 +1075,16 @@ namespace ZKInBioConnector
                         }
 
                         tableName = "user";
-                        devdatfilter = "CardNo\tPin\tPassword\tGroup\tStartTime\tEndTime\tSuperAuthorize";
-                        devdatfilter2 = "Pin=" + array2[0].Split('\n')[1];
+                        fieldNames = "CardNo\tPin\tPassword\tGroup\tStartTime\tEndTime\tSuperAuthorize";
+                        devdatfilter = "Pin=" + array2[0].Split('\n')[1];
 
-                        if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
+                        if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options) >= 0)
                         {
                             System.Threading.Thread.Sleep(100);
 
-                            string verifyTimeStr2 = System.Text.Encoding.Default.GetString(buffer2);
+                            string userData = System.Text.Encoding.Default.GetString(buffer2);
 
-                            String[] array3 = verifyTimeStr2.Split('\r');
+                            String[] array3 = userData.Split('\r');
 
                             foreach (string line2 in array3)// Line is record
                             {
@@ -1122,18 +1122,18 @@ namespace ZKInBioConnector
                                     byte[] buffer3 = new byte[BUFFERSIZE];
 
                                     tableName = "templatev10";
-                                    devdatfilter = "Size\tUID\tPin\tFingerID\tValid\tTemplate\tResverd\tEndTag";
-                                    devdatfilter2 = "Pin=" + dwEnrollNumber;
+                                    fieldNames = "Size\tUID\tPin\tFingerID\tValid\tTemplate\tResverd\tEndTag";
+                                    devdatfilter = "Pin=" + dwEnrollNumber;
                                     options = "";
 
                                     if (getFingerPrints)
                                     {
-                                        if (GetDeviceData(h, ref buffer3[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
+                                        if (GetDeviceData(h, ref buffer3[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options) >= 0)
                                         {
                                             System.Threading.Thread.Sleep(100);
-                                            string verifyTimeStr3 = System.Text.Encoding.Default.GetString(buffer3);
+                                            string templateData = System.Text.Encoding.Default.GetString(buffer3);
 
-                                            String[] array5 = verifyTimeStr3.Split('\r');
+                                            String[] array5 = templateData.Split('\r');
 
                                             foreach (string line3 in array5)// Line is record
                                             {
@@ -1199,11 +1199,11 @@ namespace ZKInBioConnector
                 byte[] buffer = new byte[BUFFERSIZE];
 
                 string tableName = "user";
-                string devdatfilter = "CardNo\tPin\tPassword\tGroup\tStartTime\tEndTime\tSuperAuthorize";
-                string devdatfilter2 = "";
+                string fieldNames = "CardNo\tPin\tPassword\tGroup\tStartTime\tEndTime\tSuperAuthorize";
+                string devdatfilter = "";
                 string options = "";
 
-                int ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options);
+                int ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options);
                 System.Threading.Thread.Sleep(100);
                 if (ret < 0)
                 {
@@ -1214,7 +1214,7 @@ namespace ZKInBioConnector
                     StopRealTimeReads();
 
                     System.Threading.Thread.Sleep(2000);
-                    ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options);
+                    ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options);
                     System.Threading.Thread.Sleep(100);
                 }
 
@@ -1227,9 +1227,9 @@ namespace ZKInBioConnector
                     bool hasAccess = false;
                     string cardNumber = string.Empty;
 
-                    string verifyTimeStr = System.Text.Encoding.Default.GetString(buffer);
+                    string userData = System.Text.Encoding.Default.GetString(buffer);
 
-                    String[] array = verifyTimeStr.Split('\r');
+                    String[] array = userData.Split('\r');
 
                     foreach (string line in array)// Line is record
                     {
@@ -1267,18 +1267,18 @@ namespace ZKInBioConnector
                             byte[] buffer2 = new byte[BUFFERSIZE];
 
                             tableName = "templatev10";
-                            devdatfilter = "Size\tUID\tPin\tFingerID\tValid\tTemplate\tResverd\tEndTag";
-                            devdatfilter2 = "Pin=" + dwEnrollNumber;
+                            fieldNames = "Size\tUID\tPin\tFingerID\tValid\tTemplate\tResverd\tEndTag";
+                            devdatfilter = "Pin=" + dwEnrollNumber;
                             options = "";
 
                             if (getFingerPrints)
                             {
-                                if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options) >= 0)
+                                if (GetDeviceData(h, ref buffer2[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options) >= 0)
                                 {
                                     System.Threading.Thread.Sleep(100);
-                                    string verifyTimeStr2 = System.Text.Encoding.Default.GetString(buffer2);
+                                    string templateData = System.Text.Encoding.Default.GetString(buffer2);
 
-                                    String[] array3 = verifyTimeStr2.Split('\r');
+                                    String[] array3 = templateData.Split('\r');
 
                                     foreach (string line2 in array3)// Line is record
                                     {
@@ -1464,11 +1464,11 @@ namespace ZKInBioConnector
                 Byte[] buffer = new Byte[BUFFERSIZE];
 
                 string tableName = "transaction";
-                string devdatfilter = "Cardno\tPin\tVerified\tDoorID\tEventType\tInOutState\tTime_second";
-                string devdatfilter2 = "";
+                string fieldNames = "Cardno\tPin\tVerified\tDoorID\tEventType\tInOutState\tTime_second";
+                string devdatfilter = "";
                 string options = "";
 
-                int ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options);
+                int ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options);
                 System.Threading.Thread.Sleep(100);
                 if (ret < 0)
                 {
@@ -1479,15 +1479,15 @@ namespace ZKInBioConnector
                     StopRealTimeReads();
 
                     System.Threading.Thread.Sleep(2000);
-                    ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter, devdatfilter2, options);
+                    ret = GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options);
                     System.Threading.Thread.Sleep(100);
                 }
 
                 if (ret >= 0)
                 {
                     
-                    string verifyTimeStr = System.Text.Encoding.Default.GetString(buffer);
-                    String[] array = verifyTimeStr.Split('\r');
+                    string transactionData = System.Text.Encoding.Default.GetString(buffer);
+                    String[] array = transactionData.Split('\r');
 
                     foreach (string line in array)//Line is record
                     {
@@ -1498,9 +1498,9 @@ namespace ZKInBioConnector
                             continue;
                         }
 
-                        int cardNumber = 0;
+                        int parsedPin = 0;
 
-                        if (!int.TryParse(array2[1], out cardNumber))
+                        if (!int.TryParse(array2[1], out parsedPin))
                         {
                             continue;
                         }
@@ -1604,14 +1604,14 @@ namespace ZKInBioConnector
 
                 string tableName = "templatev10";
                 string devdatfilter = "Pin=" + dwEnrollNumber + "\tFingerID="+dwBackupNumber;
-                string devdatfilter2 = "";
+                string fieldNames = "";
                 string options = "";
 
-                GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, devdatfilter2, devdatfilter, options);
+                GetDeviceData(h, ref buffer[0], BUFFERSIZE, tableName, fieldNames, devdatfilter, options);
                 System.Threading.Thread.Sleep(100);
 
-                string verifyTimeStr2 = System.Text.Encoding.Default.GetString(buffer);
-                string[] array3 = verifyTimeStr2.Split('\r');
+                string templateData = System.Text.Encoding.Default.GetString(buffer);
+                string[] array3 = templateData.Split('\r');
 
                 foreach (string line3 in array3)// Line is record
                 {
