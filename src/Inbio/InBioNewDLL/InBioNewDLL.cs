@@ -1806,9 +1806,9 @@ namespace ZKInBioConnector
         public override bool SetTZInfo(int timeZoneNumber, Hashtable weekTimeZone)
         {
             string timeZoneString = "";
-            DeviceConnections.DayScheduleBlock _zkDayScheduleBlockUtil = new DeviceConnections.DayScheduleBlock();
+            DeviceConnections.DayScheduleBlock dayScheduleBlock = new DeviceConnections.DayScheduleBlock();
 
-            timeZoneString = _zkDayScheduleBlockUtil.GetTZStringZKInBio(weekTimeZone);
+            timeZoneString = dayScheduleBlock.GetTZStringZKInBio(weekTimeZone);
 
             StringBuilder vTimezone = new StringBuilder();
 
